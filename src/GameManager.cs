@@ -304,6 +304,8 @@ public class GameManager : MonoBehaviour
                         {
                                 InstantSkipLevelPurchased();
                         }
+                        // The first level is always playable.
+                        PlayerPrefs.SetInt("C1L1Unlocked", 1);
                         //Starting a new session, update all buttons
                         UpdateLevelButtons(-1);
     }

@@ -117,6 +117,8 @@ public class InputManager : MonoBehaviour	{
 			rawTurn = drivingWheel.GetTurn();
 		}
 
+		if (!Input.touchSupported) NonTouchDevice();
+
 		if (GameManager.playingTutorial && Mathf.Abs(rawTurn) > .3f) GameManager.manager.TutorialCountIncrement(1006);
 
 		// Outside play the car is held with full brake and no gas; turn keeps its last value.

@@ -20,13 +20,30 @@ public class LevelData : MonoBehaviour {
 	private Vector3[] positions;
 	private Quaternion[] rotations;
 	
+	/// <summary>
+	/// Keeps where each rigid body stood the first time the level is enabled.
+	/// </summary>
 	void OnEnable() {
+		if (positions == null) {
+			positions = new Vector3[rigidBodies.Length];
+			rotations = new Quaternion[rigidBodies.Length];
+			for (int i = 0; i < rigidBodies.Length; i++) {
+				positions[i] = rigidBodies[i].position;
+				rotations[i] = rigidBodies[i].rotation;
+			}
+		}
 	}
 
-	void OnDisable() {}
+	void OnDisable() {
+		ResetLevelObjects();
+	}
 
 	public void ResetLevelObjects()
 	{
+		for (int i = 0; i < rigidBodies.Length; i++) {
+			rigidBodies[i].position = positions[i];
+			rigidBodies[i].rotation = rotations[i];
+		}
 	}
 	
 	void OnDrawGizmos()
