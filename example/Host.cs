@@ -122,7 +122,7 @@ public static class Host
     public static string Inspect(GameObject go)
     {
         string text = go.name + " position " + go.transform.position + " local " + go.transform.localPosition
-            + " active " + go.activeSelf + " in hierarchy " + go.activeInHierarchy + "\n";
+            + " rotation " + go.transform.localRotation.eulerAngles + " active " + go.activeSelf + " in hierarchy " + go.activeInHierarchy + "\n";
         foreach (Component c in go.GetComponents<Component>().Where(c => !(c is Transform)))
         {
             text += "  " + c.GetType().Name + "\n";

@@ -174,7 +174,7 @@ public static class Scene
 
     static PlayerVehicle BuildVehicle(string name, int index)
     {
-        GameObject root = Obj(name, null, -40 + index * 10, 0, -40);
+        GameObject root = Obj(name, null);
         PlayerVehicle vehicle = root.AddComponent<PlayerVehicle>();
         vehicle.vehicleType = (PlayerVehicle.VehicleType)Enum.Parse(typeof(PlayerVehicle.VehicleType), name);
         Rigidbody body = root.AddComponent<Rigidbody>();
