@@ -228,11 +228,11 @@ public static class Scene
         button.chapterNumber = chapter;
         button.levelNumber = level;
         button.buttonCollider = Box(button.gameObject, new Vector3(120, 120, 10), Vector3.zero, 5);
-        button.levelLock = Sprite(name + " lock", button.transform, 0, -8, "lock");
-        button.star1 = Sprite(name + " star1", button.transform, -40, -40, "empty star");
-        button.star2 = Sprite(name + " star2", button.transform, 0, -45, "empty star");
-        button.star3 = Sprite(name + " star3", button.transform, 40, -40, "empty star");
-        button.levelNumberLabel = Label(name + " number", button.transform, 0, 16.5f, level.ToString());
+        button.levelLock = Sprite(name + "-lock", button.transform, 0, -8, "lock");
+        button.star1 = Sprite(name + "-star1", button.transform, -40, -40, "empty star");
+        button.star2 = Sprite(name + "-star2", button.transform, 0, -45, "empty star");
+        button.star3 = Sprite(name + "-star3", button.transform, 40, -40, "empty star");
+        button.levelNumberLabel = Label(name + "-number", button.transform, 0, 16.5f, level.ToString());
         return button;
     }
 
@@ -245,10 +245,10 @@ public static class Scene
         {
             var (field, title, description) = Achievements[i];
             AchievementsHolder row = Obj<AchievementsHolder>(field, manager.holder, 0, -100 * i);
-            row.achievementName = Label(field + " name", row.transform, -200, 20, title);
-            row.achievementDescription = Label(field + " description", row.transform, -200, -20, description);
-            row.achievementProgress = Label(field + " progress", row.transform, 200, 0, "");
-            row.achievementLock = Sprite(field + " lock", row.transform, 300, 0, "lock");
+            row.achievementName = Label(field + "-name", row.transform, -200, 20, title);
+            row.achievementDescription = Label(field + "-description", row.transform, -200, -20, description);
+            row.achievementProgress = Label(field + "-progress", row.transform, 200, 0, "");
+            row.achievementLock = Sprite(field + "-lock", row.transform, 300, 0, "lock");
             typeof(AchievementsManager).GetField(field).SetValue(manager, row);
         }
     }
