@@ -77,9 +77,9 @@ public class InputManager : MonoBehaviour	{
 		
 		if (isTiltControl)
 		{
-			// Recalibrates on the frame play starts after the parking-spot preview, so the phone's
-			// position at that moment becomes neutral.
-			if (GameManager.manager.currentGameScreen == GameManager.GameScreens.onGame && GameManager.manager.previousGameScreen == GameManager.GameScreens.onShowParkingSpot)
+			// Recalibrates while the parking-spot preview runs, so the phone's position as play
+			// starts becomes neutral.
+			if (GameManager.manager.currentGameScreen == GameManager.GameScreens.onShowParkingSpot)
 			{
 				isCalibrated = false;
 				Calibrate();
