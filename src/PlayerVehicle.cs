@@ -271,7 +271,7 @@ public class PlayerVehicle: MonoBehaviour
       // around the same centre. Example: length 3, width 1.5, inner 20° gives radius 3/tan20° ≈
       // 8.24 and outer atan(3/9.74) ≈ 17.1°.
       innerTurnRadius = carLength / Mathf.Tan(leftAngle * Mathf.Deg2Rad);
-      rightAngle = Mathf.Rad2Deg * 1 * Mathf.Atan(carLength / (carWidth + innerTurnRadius));
+      rightAngle = Mathf.Rad2Deg * 1 * Mathf.Atan(carLength / (innerTurnRadius - carWidth));
     }
     else if(turn > 0.00001f)
     {

@@ -39,8 +39,9 @@ namespace UnityEngine
                 if (c is Behaviour b && b && b.enabled && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
         }
 
-        /// <summary>Every object of the scene with that name, active or not, the first one made first.</summary>
-        public static GameObject Find(string name) => objects.FirstOrDefault(o => o && o.name == name);
+        /// <summary>The first object made with that name that is active in the hierarchy, else the first inactive one.</summary>
+        public static GameObject Find(string name) =>
+            objects.FirstOrDefault(o => o && o.name == name && o.activeInHierarchy) ?? objects.FirstOrDefault(o => o && o.name == name);
 
         public static IEnumerable<GameObject> Objects => objects.Where(o => o).ToArray();
 
