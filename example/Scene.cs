@@ -28,8 +28,9 @@ public static class Scene
 
     public static void Build()
     {
-        GameManager gameManager = Obj<GameManager>("GameManager", null);
+        // The script execution order: input is read before the game manager checks it.
         InputManager inputManager = Obj<InputManager>("InputManager", null);
+        GameManager gameManager = Obj<GameManager>("GameManager", null);
         CameraControl cameraControl = Obj<CameraControl>("CameraControl", null, 0, 5, -10);
         PluginManager pluginManager = Obj<PluginManager>("PluginManager", null);
         DrivingWheel drivingWheel = Obj<DrivingWheel>("DrivingWheel", null);

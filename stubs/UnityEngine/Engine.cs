@@ -69,7 +69,7 @@ namespace UnityEngine
             }
             Time.deltaTime = seconds;
             Call("Update");
-            foreach (var invoke in invokes.Where(i => i.due <= Time.time + 1e-5f).ToArray())
+            foreach (var invoke in invokes.Where(i => i.due < Time.time).ToArray())
             {
                 invokes.Remove(invoke);
                 if (invoke.target) Send(invoke.target, invoke.method, null, true);
