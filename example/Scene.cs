@@ -107,9 +107,8 @@ public static class Scene
         Label("achievementName", popup, 0, 30, "");
         Label("achievementDesc", popup, 0, -30, "");
         Button("achievementsOkButton", popup, 0, -120, "ok");
-        Transform advert = Obj("advertHolder", ui, 0, 0, 0, false).transform;
-        Button("tpYesButton", advert, -100, 0, "yes");
-        Button("tpNoButton", advert, 100, 0, "no");
+        // The game never shows this holder: the advert screen's answers come without a button.
+        Obj("advertHolder", ui, 0, 0, 0, false);
 
         ButtonAndLabelColorModifier colors = ui.gameObject.AddComponent<ButtonAndLabelColorModifier>();
         colors.cameraRoot = ui.gameObject;
@@ -150,6 +149,8 @@ public static class Scene
             data.levelTime = 60;
             data.threeStarTime = 40;
             data.twoStarTime = 20;
+            // Chapter 1 level 2 starts on the right view: its tutorial's camera tap works from there.
+            data.defaultCamMode = i == 1 ? 1 : 0;
             data.parkingSpots = i % 12 == 2
                 ? new[] { BuildParkingSpot(level.transform, "ParkingSpot", 20), BuildParkingSpot(level.transform, "ParkingSpot2", 40) }
                 : new[] { BuildParkingSpot(level.transform, "ParkingSpot", 20) };
