@@ -40,21 +40,17 @@ namespace UnityEngine
         public bool loop;
         public float clipLength = 1f;
         float playedAt;
+        bool playing;
 
-        public bool isPlaying { get; private set; }
+        public bool isPlaying => playing && (loop || Time.time < playedAt + clipLength);
 
         public void Play()
         {
-            isPlaying = true;
+            playing = true;
             playedAt = Time.time;
         }
 
-        public void Stop() => isPlaying = false;
-
-        void Update()
-        {
-            if (isPlaying && !loop && Time.time >= playedAt + clipLength) isPlaying = false;
-        }
+        public void Stop() => playing = false;
     }
 
     public static class Random
