@@ -130,7 +130,7 @@ public class DrivingTests
         Assert.True(Vector3.Distance(new Vector3(0, 4, -7), Obj("CameraControl").transform.position) < 0.5f);
         // A drag looks around, capped at a quarter of the screen height; past a half it is dropped.
         Do("touch 1 began 1180 620", "touch 1 moved 1180 260", "wait 1");
-        Assert.True(Obj("hudCamera").transform.localRotation.eulerAngles.x > 30);
+        Assert.InRange(Quaternion.Angle(Quaternion.identity, Obj("hudCamera").transform.localRotation), 75, 88);
         Do("touch 1 moved 1180 200", "wait 2");
         Assert.True(Quaternion.Angle(Quaternion.identity, Obj("hudCamera").transform.localRotation) < 5);
         Do("touch 1 ended 1180 200");
