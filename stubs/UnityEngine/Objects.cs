@@ -133,7 +133,11 @@ namespace UnityEngine
             if (destroyed) return;
             if (activeInHierarchy) Engine.HierarchyActiveChanged(transform, false);
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
-            foreach (Component c in components) c.destroyed = true;
+            foreach (Component c in components)
+            {
+                c.destroyed = true;
+                Engine.components.Remove(c);
+            }
             if (transform.parent != null) transform.parent.children.Remove(transform);
             Engine.objects.Remove(this);
             destroyed = true;
@@ -159,6 +163,7 @@ namespace UnityEngine
             if (this is Behaviour b && b.enabled && gameObject.activeInHierarchy) Engine.Send(b, "OnDisable");
             destroyed = true;
             gameObject.components.Remove(this);
+            Engine.components.Remove(this);
         }
     }
 
