@@ -8,7 +8,7 @@ using UnityEngine;
 
 public static class Scene
 {
-    public static readonly string[] VehicleNames = { "Coupe", "Limo", "HeavyTruck", "PickupTruck" };
+    static readonly string[] VehicleNames = { "Coupe", "Limo", "HeavyTruck", "PickupTruck" };
 
     static readonly (string field, string name, string description)[] Achievements =
     {

@@ -88,7 +88,6 @@ namespace UnityEngine
     public struct WheelHit
     {
         public Vector3 point;
-        public Collider collider;
     }
 
     /// <summary>Keeps the torques it is given; feels the ground by a ray down radius + suspensionDistance.</summary>
@@ -106,7 +105,6 @@ namespace UnityEngine
             hit = default;
             if (!Physics.Raycast(transform.position, -transform.up, out RaycastHit rayHit, radius + suspensionDistance)) return false;
             hit.point = rayHit.point;
-            hit.collider = rayHit.collider;
             return true;
         }
     }
