@@ -107,8 +107,9 @@ public static class Scene
         Label("achievementName", popup, 0, 30, "");
         Label("achievementDesc", popup, 0, -30, "");
         Button("achievementsOkButton", popup, 0, -120, "ok");
-        // The game never shows this holder: the advert screen's answers come without a button.
-        Obj("advertHolder", ui, 0, 0, 0, false);
+        Transform advert = Obj("advertHolder", ui, 0, 0, 0, false).transform;
+        Button("tPYesButton", advert, -150, -100, "yes");
+        Button("tPNoButton", advert, 150, -100, "no");
 
         ButtonAndLabelColorModifier colors = ui.gameObject.AddComponent<ButtonAndLabelColorModifier>();
         colors.cameraRoot = ui.gameObject;

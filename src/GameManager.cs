@@ -1186,6 +1186,7 @@ public class GameManager : MonoBehaviour
             case GameScreens.onOptions :
             case GameScreens.onAchievements :
                 TweenObject(parkButton, parkButtonOffPos, false);
+                TweenObject(storeButton, storeButtonOffPos, false);
                 TweenObject(achievementsButton, achivementsButtonOffPos, false);
                 TweenObject(optionsButton, optionsButtonOffPos, false);
                 TweenObject(backButton, backButtonOnPos, true);
@@ -1195,6 +1196,7 @@ public class GameManager : MonoBehaviour
                 break;
             case GameScreens.onMainMenu:
                 TweenObject(parkButton, parkButtonOnPos, true);
+                TweenObject(storeButton, storeButtonOnPos, true);
                 TweenObject(achievementsButton, achivementsButtonOnPos, true);
                 TweenObject(optionsButton, optionsButtonOnPos, true);
                 TweenObject(backButton, backButtonOffPos, false);
@@ -1209,6 +1211,7 @@ public class GameManager : MonoBehaviour
             case GameScreens.onGameCompleted:
             case GameScreens.onAdvert:
                 TweenObject(parkButton, parkButtonOffPos, false);
+                TweenObject(storeButton, storeButtonOffPos, false);
                 TweenObject(achievementsButton, achivementsButtonOffPos, false);
                 TweenObject(optionsButton, optionsButtonOffPos, false);
                 TweenObject(backButton, backButtonOffPos, false);
@@ -1261,6 +1264,7 @@ public class GameManager : MonoBehaviour
                 TweenObject(skipLevelHolder, skipLevelOnPos, true);
                 break;
             case GameScreens.onAdvert:
+                NGUITools.SetActive(advertHolder, true);
                 break;
         }
 
@@ -1307,6 +1311,7 @@ public class GameManager : MonoBehaviour
                     TweenObject(skipLevelHolder, skipLevelOffPos, false);
                     break;
                 case GameScreens.onAdvert:
+                    NGUITools.SetActive(advertHolder, false);
                     break;
             }
             previousGameScreen = currentGameScreen;

@@ -14,6 +14,7 @@ public class MenuTests
         Assert.False(Get<Camera>("loadingCamera").enabled);
         Assert.Equal(GameManager.GameScreens.onMainMenu, GameScreen);
         Assert.Equal(new Vector3(90, 120, 0), game.parkButton.transform.localPosition);
+        Assert.Equal(new Vector3(90, 0, 0), game.storeButton.transform.localPosition);
         Assert.True(Shown("title") && Shown("optionsButton") && Shown("achievementsButton") && Shown("mailButton"));
         Assert.Equal(0, AudioListener.volume);
         Assert.Equal("sound off", Sprite("soundButton"));
@@ -45,7 +46,7 @@ public class MenuTests
         GameManager game = Start();
         Do("click GameManager ParkButtonClicked parkButton", "wait 0.6");
         Assert.Equal(GameManager.GameScreens.onLevelSelectionSlides, GameScreen);
-        Assert.True(game.slides[0].activeSelf && !game.leftArrow.activeSelf && game.rightArrow.activeSelf);
+        Assert.True(game.slides[0].activeSelf && !game.leftArrow.activeSelf && game.rightArrow.activeSelf && !game.storeButton.activeSelf);
         Do("click GameManager RightArrowButtonClicked rightArrow", "wait 0.6");
         Assert.True(game.slides[1].activeSelf && !game.slides[0].activeSelf && game.leftArrow.activeSelf);
         Assert.Equal(1, game.currentVehicle);
@@ -92,7 +93,7 @@ public class MenuTests
         Do("click GameManager BackButtonClicked backButton", "wait 0.6");
         Assert.False(game.optionsHolder.activeSelf);
         Assert.Equal(new Vector3(0, -750, 0), game.optionsHolder.transform.localPosition);
-        Do("click GameManager StoreButttonClicked", "wait 0.6");
+        Do("click GameManager StoreButttonClicked storeButton", "wait 0.6");
         Assert.True(game.storeHolder.activeSelf);
         Assert.Equal(Vector3.zero, game.storeHolder.transform.localPosition);
     }

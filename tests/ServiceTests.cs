@@ -49,7 +49,7 @@ public class ServiceTests
     public void UnpaidPurchasesGrantNothingAndTellThePlayer()
     {
         GameManager game = Start();
-        Do("click GameManager StoreButttonClicked", "wait 0.6");
+        Do("click GameManager StoreButttonClicked storeButton", "wait 0.6");
         Assert.Contains("alert: Purchase Failed", Output("click GameManager DisableAdsButtonClicked disableAdsStoreButton"));
         Do("alert OK", "wait 0.6");
         Assert.Contains("alert: Purchase Failed", Output("click GameManager InstantSkipLevelButtonClicked instantSkipLevelButton"));
@@ -65,7 +65,7 @@ public class ServiceTests
         GameManager game = Start(("C1L5Unlocked", 1));
         Store.boughtItems.Add("disableads");
         Store.boughtItems.Add("instantskiplevel");
-        Do("click GameManager StoreButttonClicked", "wait 0.6", "click GameManager RestorePurchasesButtonClicked restorePurchasesButton", "wait 0.6");
+        Do("click GameManager StoreButttonClicked storeButton", "wait 0.6", "click GameManager RestorePurchasesButtonClicked restorePurchasesButton", "wait 0.6");
         Assert.Equal(1, PlayerPrefs.GetInt("DisableAds"));
         Assert.Equal(0, game.skipIntervalMinutes);
         Do("click GameManager BackButtonClicked backButton", "wait 0.6");
@@ -120,10 +120,11 @@ public class ServiceTests
         Assert.Equal(GameManager.GameScreens.onGameCompleted, GameScreen);
         Do("wait 0.2");
         Assert.Equal(GameManager.GameScreens.onAdvert, GameScreen);
-        Do("wait 0.6", "click GameManager TPNoButtonClicked");
+        Assert.True(Shown("tPYesButton") && Shown("tPNoButton"));
+        Do("wait 0.6", "click GameManager TPNoButtonClicked tPNoButton");
         Assert.Equal(GameManager.GameScreens.onGameCompleted, GameScreen);
-        game.ShowAdvert();
-        Do("wait 1.2", "click GameManager TPYesButtonClicked");
+        Assert.False(game.advertHolder.activeSelf);
+        Do("click GameManager ShowAdvert advertButton", "wait 1.2", "click GameManager TPYesButtonClicked tPYesButton");
         Assert.Equal(GameManager.GameScreens.onGameCompleted, GameScreen);
     }
 
