@@ -346,7 +346,7 @@ public class GameManager : MonoBehaviour
                     SkipLevelOkButtonClicked();
                     break;
                 case GameScreens.onShowAchievements :
-                    AchievementsButtonClicked();
+                    AchievementsOkButtonClicked();
                     break;
                 case GameScreens.onMainMenu :
                     // The state is set before the quit alert is shown, tagging the alert as the
@@ -468,7 +468,7 @@ public class GameManager : MonoBehaviour
                 if (vehicles[currentVehicle].vehicleParked)
                 {
                     levelData.parkingSpots[currentParkingSpot].ToggleParkingSpot(false);
-                    vehicles[currentVehicle].vehicleParked = true;
+                    vehicles[currentVehicle].vehicleParked = false;
                     currentParkingSpot++;
 
                     if (currentParkingSpot < levelData.parkingSpots.Length)
@@ -1780,6 +1780,7 @@ public class GameManager : MonoBehaviour
                 NGUITools.SetActive(levelObject, true);
 
                 levelData = levelObject.GetComponent<LevelData>();
+                levelData.ResetLevelObjects();
                 startPoint = levelData.startPoint;
                 parkingSpots = levelData.parkingSpots;
 

@@ -290,7 +290,7 @@ public class InputManager : MonoBehaviour	{
 	void NonTouchDevice()
 	{
 
-		if (Input.GetKeyDown(KeyCode.Q) && GameManager.manager.currentGameScreen == GameManager.GameScreens.onGame){
+		if (Input.GetKeyDown(KeyCode.Q) && GameManager.manager.currentGameScreen == GameManager.GameScreens.onGame && hudCameraCollider.gameObject.activeInHierarchy){
 			camButtonTouched = true;
 			camTouchStartTime = Time.time;
 			camTouchStartPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);

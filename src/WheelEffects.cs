@@ -84,8 +84,9 @@ public class WheelEffects: MonoBehaviour
       // Moving part of the way each frame smooths the bounce, and bouncingSpeed sets how fast it
       // catches up.
       rotatingWheel.position += (wheelTargetPosition - rotatingWheel.position) * Time.deltaTime * bouncingSpeed;
-
-      lastPosition = wheelColliderTransform.position;
     }
+
+    // Followed on every screen, so a snap to the start point is not counted as distance rolled.
+    lastPosition = wheelColliderTransform.position;
 	}
 }

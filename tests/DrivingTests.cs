@@ -163,6 +163,8 @@ public class DrivingTests
         Do("move Cone 3 0 2", "click GameManager PauseButtonClicked tutPauseButton", "wait 0.6", "click GameManager MenuButtonClicked menuButton", "wait 0.6");
         Do("click GameManager LoadLevel C1L5", "wait 0.1");
         Assert.Equal(new Vector3(6, 0.5f, 10), Obj("Cone").transform.position);
+        Do("wait 3", "move Cone 3 0 2", "click GameManager PauseButtonClicked tutPauseButton", "wait 0.6", "click GameManager RestartButtonClicked restartButton");
+        Assert.Equal(new Vector3(6, 0.5f, 10), Obj("Cone").transform.position);
     }
 
     [Fact]

@@ -44,9 +44,14 @@ public class LevelTests
         Park("Coupe", 20);
         Assert.Equal(0, level.parkingSpots[1].parkingSpotCollider.enabled ? 1 : 0);
         game.vehicles[0].engineRigidbody.velocity = Vector3.zero;
-        Do("move Coupe 0 0 -1", "wait 0.2");
+        Do("move Coupe 0 0 -1");
+        // Moving off too fast for parking to be checked again, the car is not parked in the second spot.
+        game.vehicles[0].engineRigidbody.velocity = new Vector3(0, 0, 0.25f);
+        Do("wait 0.2");
+        Assert.Equal(GameManager.GameScreens.onGame, GameScreen);
         Assert.True(level.parkingSpots[1].parkingSpotCollider.enabled && level.parkingSpots[1].parkHereTexts[0].enabled);
         Assert.False(level.parkingSpots[0].parkingSpotCollider.enabled);
+        game.vehicles[0].engineRigidbody.velocity = Vector3.zero;
         Park("Coupe", 40);
         Assert.Equal(GameManager.GameScreens.onGameCompleted, GameScreen);
     }
@@ -70,6 +75,9 @@ public class LevelTests
         Do("wait 0.6", "click GameManager ResumeButtonClicked resumeButton", "wait 3");
         Assert.Equal("1 - 7", Text("levelNumberLabel"));
         Assert.Equal(GameManager.GameScreens.onGame, GameScreen);
+        // The snap back to the start is not distance driven.
+        Park();
+        Assert.Equal(40, PlayerPrefs.GetInt("DistanceTravelled"));
     }
 
     [Fact]

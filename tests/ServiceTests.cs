@@ -17,7 +17,8 @@ public class ServiceTests
         Do("click GameManager AchievementsOkButtonClicked achievementsOkButton", "wait 1");
         Assert.Equal("Parking Master", Text("achievementName"));
         Assert.True(game.showAchievementsHolder.activeSelf);
-        Do("click GameManager AchievementsOkButtonClicked achievementsOkButton", "wait 1");
+        // Escape does what the popup's OK does.
+        Do("key Escape", "wait 1");
         Assert.False(game.showAchievementsHolder.activeSelf);
         Assert.Equal(GameManager.GameScreens.onGameCompleted, GameScreen);
         Do("click GameManager RestartButtonClicked restartButton", "wait 2");

@@ -53,6 +53,18 @@ public class TutorialTests
         Assert.False(GameManager.playingTutorial || game.tutorialHolder.activeSelf);
     }
 
+    [Fact]
+    public void OnAKeyboardTheCameraKeyCountsOnlyWhileTheCameraButtonShows()
+    {
+        GameManager game = Start(false, 1024, ("C1L2Unlocked", 1));
+        Level(1, 2);
+        Do("key Q", "hold RightArrow", "wait 0.5", "release RightArrow");
+        Assert.Equal(1, game.cameraControl.currentCameraMode);
+        Assert.StartsWith("Tap on the Camera", Text("tutorialText"));
+        Do("key Q");
+        Assert.StartsWith("Now, Touch and drag", Text("tutorialText"));
+    }
+
     [Theory]
     [InlineData(3, 1, "The Heavy Truck is hard")]
     [InlineData(3, 5, "This would be good time")]
