@@ -57,7 +57,7 @@ public static class Host
                 break;
             case "tilt": Input.acceleration = Vector(a, 1); break;
             case "move": Object(a[1]).transform.position += Vector(a, 2); break;
-            case "crash": Crash(Object(a[1]), Float(a[2])); break;
+            case "crash": Crash(Object(a[1]), Float(a[2]), a.Length > 3 ? a[3] : "Obstacle"); break;
             case "alert":
                 if (!EtceteraAndroid.Answer(a[1])) Console.WriteLine("no open alert has the button " + a[1]);
                 break;
@@ -85,10 +85,10 @@ public static class Host
         Object(target).SendMessage(function, button);
     }
 
-    /// <summary>The host's physics: the object's own collider meets the obstacle on layer 13, head on at that speed.</summary>
-    static void Crash(GameObject go, float speed)
+    /// <summary>The host's physics: the object's own collider meets the named obstacle, head on at that speed.</summary>
+    static void Crash(GameObject go, float speed, string obstacleName)
     {
-        Collider obstacle = Engine.Find("Obstacle").GetComponent<Collider>();
+        Collider obstacle = Object(obstacleName).GetComponent<Collider>();
         ContactPoint contact = new ContactPoint(go.GetComponent<BoxCollider>(), obstacle);
         go.SendMessage("OnCollisionEnter", new Collision(new[] { contact }, go.transform.forward * speed));
     }

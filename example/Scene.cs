@@ -159,6 +159,8 @@ public static class Scene
             cone.AddComponent<Rigidbody>();
             Box(cone, new Vector3(0.5f, 1, 0.5f), Vector3.zero, 13);
             data.rigidBodies = new[] { cone.transform };
+            // Along the left side, its near face 4 left of the start line, past the farthest spot.
+            Box(Obj("Wall", level.transform, -4.5f, 0, 20), new Vector3(1, 8, 60), new Vector3(0, 4, 0), 12);
             levelObjects.levels[i] = level;
         }
         return levelObjects;

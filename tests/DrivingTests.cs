@@ -145,14 +145,10 @@ public class DrivingTests
         game.cameraControl.UpdateCamMode(4);
         Do("wait 3");
         Assert.True(Vector3.Distance(new Vector3(0, 26, 0), Obj("CameraControl").transform.position) < 0.5f);
-        game.cameraControl.UpdateCamMode(0);
+        // The Left view, 6 to the left, meets the level's wall 4 to the left.
+        game.cameraControl.UpdateCamMode(3);
         Do("wait 3");
-        GameObject wall = new GameObject("wall");
-        wall.transform.position = new Vector3(0, 3, -4);
-        wall.layer = 12;
-        wall.AddComponent<BoxCollider>().size = new Vector3(20, 10, 0.5f);
-        Do("wait 0.5");
-        Assert.True(Obj("CameraControl").transform.position.z > -4);
+        Assert.InRange(Obj("CameraControl").transform.position.x, -4, 0);
     }
 
     [Fact]

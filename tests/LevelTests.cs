@@ -23,8 +23,12 @@ public class LevelTests
         Assert.Equal("0:07", Text("timerLabel"));
         Assert.True(game.lowTimeSound.isPlaying && game.lowTimeSound.loop);
         Assert.Equal(0.869f, game.lowTimeSound.pitch, 3);
-        Assert.NotNull(game.timerShakeReference.GetComponent<iTween>());
-        Do("wait 6");
+        // The shake launched again each frame goes on, and the icon follows it.
+        int turned = 0;
+        for (int i = 0; i < 6; i++, Do("wait 0.1"))
+            if (Quaternion.Angle(Quaternion.identity, Obj("timerIcon").transform.localRotation) > 0.01f) turned++;
+        Assert.True(turned > 3);
+        Do("wait 5.4");
         Assert.True(game.lowTimeSound.pitch > 0.98f);
         Do("wait 1.5");
         Assert.Equal(GameManager.GameScreens.onGameFailed, GameScreen);
@@ -148,16 +152,11 @@ public class LevelTests
     {
         GameManager game = Start(("C3L2Unlocked", 1));
         Level(3, 2);
-        PlayerVehicle truck = game.vehicles[2];
-        Collider body = truck.GetComponent<Collider>();
-        GameObject kerb = new GameObject("kerb");
-        Collider kerbCollider = kerb.AddComponent<BoxCollider>();
-        truck.SendMessage("OnCollisionEnter", new Collision(new[] { new ContactPoint(body, kerbCollider) }, Vector3.forward * 5));
+        Do("crash HeavyTruck 5 Ground");
         Assert.Equal("nodent", Sprite("dent3"));
-        kerb.layer = 12;
-        truck.SendMessage("OnCollisionEnter", new Collision(new[] { new ContactPoint(body, kerbCollider) }, Vector3.forward * 0.35f));
+        Do("crash HeavyTruck 0.35 Wall");
         Assert.Equal("nodent", Sprite("dent3"));
-        truck.SendMessage("OnCollisionEnter", new Collision(new[] { new ContactPoint(body, kerbCollider) }, Vector3.forward * 0.4f));
+        Do("crash HeavyTruck 0.4 Wall");
         Assert.Equal("dent", Sprite("dent3"));
         Do("wait 0.8", "crash Trailer 3");
         Assert.Equal("dent", Sprite("dent2"));

@@ -50,10 +50,10 @@ public class MenuTests
         Do("click GameManager RightArrowButtonClicked rightArrow", "wait 0.6");
         Assert.True(game.slides[1].activeSelf && !game.slides[0].activeSelf && game.leftArrow.activeSelf);
         Assert.Equal(1, game.currentVehicle);
-        // A swipe needs more than a tenth of the width, 128 px.
-        Do("mouse down 900 300", "mouse up 780 300", "wait 0.6");
+        // A swipe needs more than a tenth of the width, 128 px; a finger is the pointer too.
+        Do("touch 0 began 900 300", "touch 0 ended 780 300", "wait 0.6");
         Assert.True(game.slides[1].activeSelf);
-        Do("mouse down 900 300", "mouse up 700 300", "mouse down 900 300", "wait 0.6", "mouse up 700 300", "wait 0.6");
+        Do("touch 0 began 900 300", "touch 0 ended 700 300", "mouse down 900 300", "wait 0.6", "mouse up 700 300", "wait 0.6");
         Assert.True(game.slides[3].activeSelf && !game.rightArrow.activeSelf);
         Assert.Equal(3, game.currentVehicle);
         Do("mouse down 700 300", "mouse up 900 300", "wait 0.6");

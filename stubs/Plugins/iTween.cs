@@ -1,8 +1,10 @@
 // Stand-in for the iTween tweening library: each tween is a component that it adds to its object,
 // which moves, shakes or punches the object over "time" seconds and then removes itself. A new tween
-// of the same kind on an object replaces the one running there.
+// of the same kind on an object replaces the one running there, unless its arguments are the same:
+// then the running one goes on.
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 public class iTween : MonoBehaviour
@@ -41,6 +43,7 @@ public class iTween : MonoBehaviour
         foreach (iTween running in target.GetComponents<iTween>())
             if (running.kind == kind)
             {
+                if (running.args.Count == args.Count && args.Keys.Cast<object>().All(key => Equals(args[key], running.args[key]))) return;
                 if (kind != Kind.MoveTo) running.Apply(0f, false);
                 Destroy(running);
             }

@@ -74,7 +74,10 @@ namespace UnityEngine
             fingers.Clear(); touchesNext.Clear(); touches = new Touch[0];
         }
 
-        /// <summary>A held finger is reported Stationary until the host moves or ends it.</summary>
+        /// <summary>
+        /// A held finger is reported Stationary until the host moves or ends it. On a touch device the
+        /// first finger is also mouse button 0 and the pointer.
+        /// </summary>
         internal static void BeginFrame()
         {
             heldBefore.Clear(); heldBefore.UnionWith(held);
@@ -89,6 +92,11 @@ namespace UnityEngine
             foreach (Touch t in touchesNext.Values) fingers[t.fingerId] = t;
             touchesNext.Clear();
             touches = fingers.Values.ToArray();
+            if (touchSupported && touches.Length > 0)
+            {
+                mousePosition = touches[0].position;
+                mouseHeld = touches[0].phase != TouchPhase.Ended && touches[0].phase != TouchPhase.Canceled;
+            }
         }
     }
 
