@@ -102,6 +102,7 @@ public static class Host
         PropertyInfo property = field == null ? c.GetType().GetProperty(member) : null;
         Type type = field?.FieldType ?? property?.PropertyType ?? throw new ArgumentException(component + " has no " + member);
         object parsed = type == typeof(Vector3) ? Vector(value.Split(','), 0)
+            : type == typeof(Quaternion) ? Quaternion.Euler(Float(value.Split(',')[0]), Float(value.Split(',')[1]), Float(value.Split(',')[2]))
             : type.IsEnum ? Enum.Parse(type, value)
             : Convert.ChangeType(value, type, Invariant);
         if (field != null) field.SetValue(c, parsed); else property.SetValue(c, parsed);

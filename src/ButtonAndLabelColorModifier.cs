@@ -23,14 +23,14 @@ public class ButtonAndLabelColorModifier : MonoBehaviour {
 		if(updateColors){
 			updateColors = false;
 
-			UILabel[] uiLabels = cameraRoot.GetComponentsInChildren<UILabel>();
+			UILabel[] uiLabels = cameraRoot.GetComponentsInChildren<UILabel>(true);
 			if(uiLabels != null){
 				foreach(UILabel label in uiLabels){
 					label.color = labelColor;
 				}
 			}
 
-			UIButton[] uiButtons = cameraRoot.GetComponentsInChildren<UIButton>();
+			UIButton[] uiButtons = cameraRoot.GetComponentsInChildren<UIButton>(true);
 			if(uiButtons != null){
 				foreach(UIButton button in uiButtons){
 
@@ -44,7 +44,7 @@ public class ButtonAndLabelColorModifier : MonoBehaviour {
 				}
 			}
 
-			UISprite[] uiSprites = cameraRoot.GetComponentsInChildren<UISprite>();
+			UISprite[] uiSprites = cameraRoot.GetComponentsInChildren<UISprite>(true);
 			if(uiSprites != null){
 				foreach (UISprite sprite in uiSprites) {
 					// Only sliced sprites take the button colour; others keep theirs.

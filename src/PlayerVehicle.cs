@@ -148,8 +148,8 @@ public class PlayerVehicle: MonoBehaviour
     {
       // The load's pose is stored relative to the body so the Snap methods can put it back behind
       // the vehicle.
-      connectingRigidBodyRelativePosition = GetComponent<Rigidbody>().transform.InverseTransformPoint(connectingRigidbody.position);
-      connectingRigidBodyRotation = connectingRigidbody.rotation * Quaternion.Inverse(GetComponent<Rigidbody>().transform.rotation);
+      connectingRigidBodyRelativePosition = thisTransform.InverseTransformPoint(connectingRigidbody.position);
+      connectingRigidBodyRotation = Quaternion.Inverse(thisTransform.rotation) * connectingRigidbody.rotation;
     }
 
     // A vehicle type without a case here keeps a parking speed limit of 0, so it can never be
@@ -400,7 +400,7 @@ public class PlayerVehicle: MonoBehaviour
 
         if(movingUphill)
         {
-          engineRigidbody.AddForce(engineRigidbody.mass * Physics.gravity.y * Mathf.Abs(Mathf.Sin(angleToVertical)) * velocityDir * brake * 0.4f);
+          engineRigidbody.AddForce(engineRigidbody.mass * Physics.gravity.y * Mathf.Abs(Mathf.Sin(angleToVertical * Mathf.Deg2Rad)) * velocityDir * brake * 0.4f);
         }
       }
 
@@ -541,8 +541,8 @@ public class PlayerVehicle: MonoBehaviour
 
     if(connectingRigidbody)
     {
-      connectingRigidbody.position = GetComponent<Rigidbody>().transform.TransformPoint(connectingRigidBodyRelativePosition);
-      connectingRigidbody.rotation = connectingRigidBodyRotation * GetComponent<Rigidbody>().transform.rotation;
+      connectingRigidbody.position = thisTransform.TransformPoint(connectingRigidBodyRelativePosition);
+      connectingRigidbody.rotation = thisTransform.rotation * connectingRigidBodyRotation;
       // Re-enabled because pausing makes the load kinematic.
       connectingRigidbody.isKinematic = false;
       connectingRigidbody.velocity = Vector3.zero;
@@ -574,8 +574,8 @@ public class PlayerVehicle: MonoBehaviour
 
     if(connectingRigidbody)
     {
-      connectingRigidbody.position = GetComponent<Rigidbody>().transform.TransformPoint(connectingRigidBodyRelativePosition);
-      connectingRigidbody.rotation = connectingRigidBodyRotation * GetComponent<Rigidbody>().transform.rotation;
+      connectingRigidbody.position = thisTransform.TransformPoint(connectingRigidBodyRelativePosition);
+      connectingRigidbody.rotation = thisTransform.rotation * connectingRigidBodyRotation;
       connectingRigidbody.isKinematic = false;
       connectingRigidbody.velocity = Vector3.zero;
     }

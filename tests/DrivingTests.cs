@@ -60,6 +60,20 @@ public class DrivingTests
     }
 
     [Fact]
+    public void ThePickupBrakingDownhillIsHeldBackByTheSlope()
+    {
+        Start(("C4L2Unlocked", 1), ("ControlMode", "TouchControl"));
+        Level(4, 2);
+        Transform truck = Obj("PickupTruck").transform;
+        truck.position += new Vector3(0, 5, 0);
+        truck.rotation = Quaternion.Euler(30, 0, 0);
+        Get<Rigidbody>("PickupTruck").velocity = truck.forward * 2;
+        Do("click InputManager BrakeButtonPressed brakePedal", "wait 0.2");
+        // 0.2 s of 0.4 g sin 30 takes 0.39 off the 2, and the brake's drag about 0.16 more.
+        Assert.InRange(Get<Rigidbody>("PickupTruck").velocity.magnitude, 1.4f, 1.5f);
+    }
+
+    [Fact]
     public void KeyboardGivesGasBrakeAndAckermannTurn()
     {
         Start(false, 1024, Unlocked);

@@ -99,20 +99,20 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        /// <summary>Components of this object and its descendants that are active in the hierarchy.</summary>
-        public T[] GetComponentsInChildren<T>() where T : class
+        /// <summary>Components of this object and its descendants that are active in the hierarchy, or all of them with includeInactive.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             List<T> found = new List<T>();
-            Collect(transform, found);
+            Collect(transform, found, includeInactive);
             return found.ToArray();
         }
 
-        static void Collect<T>(Transform t, List<T> found) where T : class
+        static void Collect<T>(Transform t, List<T> found, bool includeInactive) where T : class
         {
-            if (!t.gameObject.activeInHierarchy) return;
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             foreach (Component c in t.gameObject.components)
                 if (c is T item && c) found.Add(item);
-            foreach (Transform child in t.children) Collect(child, found);
+            foreach (Transform child in t.children) Collect(child, found, includeInactive);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() where T : class => gameObject.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() where T : class => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class => gameObject.GetComponentsInChildren<T>(includeInactive);
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
 
         internal override void DestroyNow()
