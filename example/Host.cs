@@ -102,7 +102,7 @@ public static class Host
         PropertyInfo property = field == null ? c.GetType().GetProperty(member) : null;
         Type type = field?.FieldType ?? property?.PropertyType ?? throw new ArgumentException(component + " has no " + member);
         object parsed = type == typeof(Vector3) ? Vector(value.Split(','), 0)
-            : type == typeof(Quaternion) ? Quaternion.Euler(Float(value.Split(',')[0]), Float(value.Split(',')[1]), Float(value.Split(',')[2]))
+            : type == typeof(Quaternion) ? Euler(Vector(value.Split(','), 0))
             : type.IsEnum ? Enum.Parse(type, value)
             : Convert.ChangeType(value, type, Invariant);
         if (field != null) field.SetValue(c, parsed); else property.SetValue(c, parsed);
@@ -151,4 +151,5 @@ public static class Host
     static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     static float Float(string s) => float.Parse(s, Invariant);
     static Vector3 Vector(string[] a, int from) => new Vector3(Float(a[from]), Float(a[from + 1]), Float(a[from + 2]));
+    static Quaternion Euler(Vector3 angles) => Quaternion.Euler(angles.x, angles.y, angles.z);
 }
