@@ -59,7 +59,7 @@ public class AchievementsManager : MonoBehaviour {
 			}else if(touched){
 				// A full screen-height drag maps to 500 units on any resolution, e.g. 540 px on a
 				// 1080 px screen gives 250.
-				float yMovementValue = (500 * (Input.mousePosition.y - touchStartPos.y) * 1f) / ((float)Screen.height * 1f);
+				float yMovementValue = 500 * (Input.mousePosition.y - touchStartPos.y) / Screen.height;
 				targetYPos = touchStartTargetYPos + yMovementValue;
 				if(Input.GetMouseButtonUp(0)){
 					touched = false;

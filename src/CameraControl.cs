@@ -138,7 +138,7 @@ public class CameraControl : MonoBehaviour {
 		// Width follows the screen aspect, computed on the first call only.
 		if(oneTimeCalculations){
 			//Adjust camera's width for screen resolution
-			camWidth = camHeight * ((float)Screen.width * 1f) /((float)Screen.height * 1f);
+			camWidth = camHeight * Screen.width / Screen.height;
 			
 			oneTimeCalculations = false;
 		}

@@ -1178,7 +1178,7 @@ public class GameManager : MonoBehaviour
         
         // The dimming background is hidden only while driving or while the parking spot is being
         // shown.
-        transparentBG.enabled = (currentGameScreen == GameScreens.onGame || currentGameScreen == GameScreens.onShowParkingSpot)?false:true;
+        transparentBG.enabled = !(currentGameScreen == GameScreens.onGame || currentGameScreen == GameScreens.onShowParkingSpot);
         switch (currentGameScreen)
         {
             case GameScreens.onLevelSelectionSlides :
@@ -1255,8 +1255,8 @@ public class GameManager : MonoBehaviour
                 TweenObject(shareButtons, shareButtonsOnPos, true);
                 // The rate button appears only after chapter 1 level 5, and the disable-ads button
                 // only while ads are still enabled.
-                NGUITools.SetActive(rateUsButton, (levelNumber >5 || chapterNumber>1)?true:false);
-                NGUITools.SetActive(disableAdsButton, PlayerPrefs.GetInt("DisableAds") == 1 ? false : true);
+                NGUITools.SetActive(rateUsButton, levelNumber >5 || chapterNumber>1);
+                NGUITools.SetActive(disableAdsButton, PlayerPrefs.GetInt("DisableAds") != 1);
                 NGUITools.SetActive(gameMenuStarsHolder, true);
                 gameMenuButtonsHolder.transform.localPosition = new Vector3(0f, -150f, 0f);
                 break;
@@ -1965,8 +1965,8 @@ public class GameManager : MonoBehaviour
     {
         // Both arrows are hidden on the main menu. The left arrow is hidden on the first slide and
         // the right arrow on the last one.
-        NGUITools.SetActive(leftArrow, currentSlide > 0 ? true : false);
-        NGUITools.SetActive(rightArrow, currentSlide > 0 ? true : false);
+        NGUITools.SetActive(leftArrow, currentSlide > 0);
+        NGUITools.SetActive(rightArrow, currentSlide > 0);
         if (currentSlide == 1)
         {
             NGUITools.SetActive(leftArrow, false);

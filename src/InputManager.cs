@@ -267,7 +267,7 @@ public class InputManager : MonoBehaviour	{
 
 		// The forward gear is re-derived from the slider every frame, so anything that changes the
 		// gear must also move gearYTargetPos.
-		gearinForward = gearYTargetPos >= 0 ? true : false;
+		gearinForward = gearYTargetPos >= 0;
 		gearHandle.localRotation = Quaternion.RotateTowards(gearHandle.localRotation, Quaternion.Euler(0f, 0f, -gearYTargetPos * 0.4f), Time.deltaTime * 120f);
 		gearHandle.localPosition = Vector3.MoveTowards(gearHandle.localPosition, new Vector3(gearYTargetPos, 0, 0), Time.deltaTime * 300f);
 

@@ -53,9 +53,9 @@ public class LevelData : MonoBehaviour {
 			Gizmos.color = Color.red;
 			// Marks the start point one unit above the ground and draws a 5-unit line showing its
 			// forward direction.
-			Gizmos.DrawSphere(startPoint.position + Vector3.up * 1, 1);
+			Gizmos.DrawSphere(startPoint.position + Vector3.up, 1);
 			Gizmos.color = Color.white;
-			Gizmos.DrawLine(startPoint.position + Vector3.up * 1, Vector3.up * 1 + startPoint.position + startPoint.forward * 5);
+			Gizmos.DrawLine(startPoint.position + Vector3.up, Vector3.up + startPoint.position + startPoint.forward * 5);
 		}
 	}
 

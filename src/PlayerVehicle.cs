@@ -271,14 +271,14 @@ public class PlayerVehicle: MonoBehaviour
       // around the same centre. Example: length 3, width 1.5, inner 20° gives radius 3/tan20° ≈
       // 8.24 and outer atan(3/9.74) ≈ 17.1°.
       innerTurnRadius = carLength / Mathf.Tan(leftAngle * Mathf.Deg2Rad);
-      rightAngle = Mathf.Rad2Deg * 1 * Mathf.Atan(carLength / (innerTurnRadius - carWidth));
+      rightAngle = Mathf.Rad2Deg * Mathf.Atan(carLength / (innerTurnRadius - carWidth));
     }
     else if(turn > 0.00001f)
     {
       rightAngle = turn * maxTurnAngle;
 
       innerTurnRadius = carLength / Mathf.Tan(rightAngle * Mathf.Deg2Rad);
-      leftAngle = Mathf.Rad2Deg * 1 * Mathf.Atan(carLength / (carWidth + innerTurnRadius));
+      leftAngle = Mathf.Rad2Deg * Mathf.Atan(carLength / (carWidth + innerTurnRadius));
     }
 
     leftTurnWheel.localRotation = Quaternion.Euler(0.0f, leftAngle, 0.0f);
@@ -474,7 +474,7 @@ public class PlayerVehicle: MonoBehaviour
           {
             collisionSoundPlayed = true;
 
-            crashSound.volume = Mathf.Clamp01(1.0f * collisionSpeed / topSpeed);
+            crashSound.volume = Mathf.Clamp01(collisionSpeed / topSpeed);
             crashSound.pitch = 0.5f + Random.Range(0.0f, 0.5f);
             crashSound.Play();
 
