@@ -1021,7 +1021,7 @@ public class GameManager : MonoBehaviour
                 tutorialCount = 1;
                 DrivingWheel.drivinvgWheel.ResetWheel();
             }
-            if (tutorialCount == 1 && tutId == 1007)
+            if (tutorialCount == 1 && tutId == Tutorials.tutCameraButton)
             {
                 tutorialCount = 2;
             }
@@ -1574,12 +1574,12 @@ public class GameManager : MonoBehaviour
     }
     
     /// <summary>
-    /// The parameter is a zero-based button index across all chapters, (chapter - 1) * 12 + level -
-    /// 1, and it hides the levelNumber field. -1 refreshes every button.
+    /// The button index is zero-based across all chapters, (chapter - 1) * 12 + level - 1. -1
+    /// refreshes every button.
     /// </summary>
-    void UpdateLevelButtons(int levelNumber)
+    void UpdateLevelButtons(int buttonIndex)
     {
-        if (levelNumber == -1)
+        if (buttonIndex == -1)
         {
             for (int i = 0; i < levelButtons.Length; i++)
             {
@@ -1588,7 +1588,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            levelButtons[levelNumber].UpdateButton();
+            levelButtons[buttonIndex].UpdateButton();
         }
     }
 

@@ -25,14 +25,14 @@ public class LevelButton : MonoBehaviour {
 	private static string zeroZeroString = "00";
 
 	public static LevelButton skippingLevelButton;
-	private string tempString;
-	private string tempString1;
-	private string tempString2;
+	private string levelKey;
+	private string unlockedKey;
+	private string starCountKey;
 	private bool stringsUpdated = false;
 
-	private static Vector3 tempVector = new Vector3(0, 5, 0);
+	private static Vector3 levelNumberLabelPosition = new Vector3(0, 5, 0);
 	void Start (){
-		levelNumberLabel.transform.localPosition = tempVector;
+		levelNumberLabel.transform.localPosition = levelNumberLabelPosition;
 		if (!stringsUpdated) {
 			stringsUpdated = true;
 			UpdateStrings ();
@@ -43,13 +43,13 @@ public class LevelButton : MonoBehaviour {
 	{
 		// Keys are built once, so chapterNumber and levelNumber must be set before Start or
 		// OnEnable runs.
-		tempString = "C" + chapterNumber + "L" + levelNumber;
-		tempString1 = tempString + "Unlocked";
-		tempString2 = tempString + "StarCount";
+		levelKey = "C" + chapterNumber + "L" + levelNumber;
+		unlockedKey = levelKey + "Unlocked";
+		starCountKey = levelKey + "StarCount";
 	}
 	
 	public void UpdateButtonDisplay() {
-		if ( PlayerPrefs.GetInt(tempString1) == 1 ) {
+		if ( PlayerPrefs.GetInt(unlockedKey) == 1 ) {
 			levelLock.enabled = false;
 			star1.enabled = true;
 			star2.enabled = true;
@@ -58,7 +58,7 @@ public class LevelButton : MonoBehaviour {
 			buttonCollider.enabled = true;
 			
 			// Any stored value other than 1, 2 or 3 shows three empty stars.
-			int starNumber = PlayerPrefs.GetInt(tempString2);			
+			int starNumber = PlayerPrefs.GetInt(starCountKey);			
 			if ( starNumber == 3 ) {
 				star1.spriteName = starString;
 				star2.spriteName = starString;
