@@ -89,11 +89,9 @@ public class InputManager : MonoBehaviour	{
 			// so it recalibrates instead of steering.
 			if (isCalibrated && calibratedOrinetation == Screen.orientation)
 			{			
-				Vector3 accelerationVector = Vector3.zero;
 				Vector3 crossProduct = Vector3.zero;
 				float angle = 0;
 				
-				accelerationVector = Input.acceleration - calibrationAcceleration;
 				crossProduct = Vector3.Cross(Input.acceleration, (calibrationAcceleration));
 				// Dot product of the cross with -up gives a signed tilt amount, not degrees; with
 				// the multiplier of 3 a value of about 0.33 already gives full lock.
