@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 6 to 8, 24 and 26: loading a level, the controls, the camera, the level reset, wheels and sounds.</summary>
+/// <summary>Loading a level, the controls, the camera, the level reset, wheels and sounds.</summary>
 public class DrivingTests
 {
     static readonly (string, object)[] Unlocked = { ("C1L5Unlocked", 1), ("C1L3Unlocked", 1) };

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 9 to 16: the timer, parking, completion, crashes, the ball, failure, skipping and pause.</summary>
+/// <summary>The timer, parking, completion, crashes, the ball, failure, skipping and pause.</summary>
 public class LevelTests
 {
     static readonly (string, object)[] Unlocked = { ("C1L3Unlocked", 1), ("C1L5Unlocked", 1), ("C1L6Unlocked", 1) };

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1 to 5 and 17: the start, the menus, the options, the achievements panel, the level buttons and the back key.</summary>
+/// <summary>The start, the menus, the options, the achievements panel, the level buttons and the back key.</summary>
 public class MenuTests
 {
     [Fact]

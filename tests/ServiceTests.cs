@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 19 to 23 and 25: achievement popups, links, purchases, banners, the advert screen and the editor helpers.</summary>
+/// <summary>Achievement popups, links, purchases, banners, the advert screen and the editor helpers.</summary>
 public class ServiceTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Job 18: the tutorials advance step by step on the expected input only.</summary>
+/// <summary>The tutorials advance step by step on the expected input only.</summary>
 public class TutorialTests
 {
     [Fact]
