@@ -39,7 +39,8 @@ public static class Scene
         Obj<Light>("sun", null, 0, 50, 0);
         Box(Obj("Ground", null, 0, -0.5f, 0), new Vector3(2000, 1, 2000), Vector3.zero, 0);
         Box(Obj("Obstacle", null, 900, 0.5f, 900), Vector3.one, Vector3.zero, 13);
-        Obj<Camera>("game3DCamera", cameraControl.transform).enabled = false;
+        cameraControl.gameCamera = Obj<Camera>("game3DCamera", cameraControl.transform);
+        cameraControl.gameCamera.enabled = false;
         pluginManager.loadingCamera = Obj<Camera>("loadingCamera", pluginManager.transform);
         LevelObjects levelObjects = BuildLevels();
         PlayerVehicle[] vehicles = VehicleNames.Select((name, i) => BuildVehicle(name, i)).ToArray();
@@ -122,7 +123,6 @@ public static class Scene
         gameManager.levelObjects = levelObjects;
         gameManager.skipIntervalMinutes = 1;
         cameraControl.thisTransform = cameraControl.transform;
-        cameraControl.gameCamera = Engine.Find("game3DCamera").GetComponent<Camera>();
         cameraControl.minZDistance = 1;
         inputManager.uiCamera = uiCamera;
         drivingWheel.gamecamera = uiCamera;
